@@ -9,6 +9,7 @@ namespace ValroRia
         private static MainWindow instance;
         private Panel makePanel;
         private InkPanel brainstormPanel;
+        private Brainstorm brainstorm;
 
         public MainWindow()
         {
@@ -32,7 +33,7 @@ namespace ValroRia
             Dock dock = new Dock(makePanel);
             RecycleDock recycleDock = new RecycleDock(makePanel, dock);
             dock.registerRecycleDock(recycleDock);
-            new Brainstorm(brainstormPanel);
+            brainstorm = new Brainstorm(brainstormPanel);
         }
 
         public static MainWindow getInstance()
