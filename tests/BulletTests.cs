@@ -59,16 +59,6 @@ public class BulletTests
     /// <summary>A handwritten "www", 30 pixels wide.</summary>
     private static readonly double[] word = { 0, 0, 5, 14, 10, 2, 15, 14, 20, 2, 25, 14, 30, 0 };
 
-    /// <summary>
-    /// Starts the program's classes anew. MakeMode's constructor rescales the regions of the
-    /// make mode before it, which belongs to the windows of earlier tests, so that one is dropped.
-    /// </summary>
-    private static void start()
-    {
-        typeof(MakeMode).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        new MainWindow();
-    }
-
     private static Stroke drawInMakeMode(double x, double y, double[] shape)
     {
         MakeMode makeMode = MakeMode.getInstance();
@@ -81,7 +71,7 @@ public class BulletTests
     [Fact]
     public void DashAndStarAreBulletsAndWritingIsNot()
     {
-        start();
+        TestWindow.Open();
         BPRecognizer recognizer = BPRecognizer.getInstance();
         Ink ink = new Ink();
 
@@ -105,7 +95,7 @@ public class BulletTests
     [Fact]
     public void TrainedSamplesAreMatchedAndRemovedAlone()
     {
-        start();
+        TestWindow.Open();
         BPRecognizer recognizer = BPRecognizer.getInstance();
         BPMetric metric = BPMetric.getInstance();
         int builtIn = metric.Metrics.Count;
@@ -133,7 +123,7 @@ public class BulletTests
     [Fact]
     public void BulletsDrawnInMakeModeBuildAList()
     {
-        start();
+        TestWindow.Open();
         List<BPRegion> regions = SlideData.instance.getSlide(0).regions;
         Stroke first = drawInMakeMode(40, 60, dash(40));
         Assert.Single(regions);
