@@ -331,21 +331,24 @@ namespace ValroRia
         }
 
         /// <summary>
-        /// Fits a 4:3 pane into the container, reserving 105 pixels at the bottom. A further 25
-        /// pixels are taken off the top. For example, a 1000 by 800 container allows 695 of height
-        /// against 750 = 3/4 * 1000. So the pane is 926 wide (4/3 * 695) and 670 high, and its left
-        /// edge is at 37.
+        /// Fits a 4:3 pane into the container, reserving 105 pixels at the bottom and 114 on each
+        /// side. A further 25 pixels are taken off the top. For example, a 1000 by 800 container
+        /// allows 695 of height against 579 = 3/4 * 772. So the pane is 772 wide and 554 high, and
+        /// its left edge is at 114.
         /// </summary>
         public void resizeWindow(Panel container)
         {
             this.positionScrollWheel();
             
 
-            int desiredHeight = (container.Height - 105 < (int)(3.0f * (float)container.Width / 4.0f))
-                                ? container.Height - 105 : (int)(3.0f * (float)container.Width / 4.0f);    
+            // The sides are kept free for the recycle bin column (4 + 106) and the scroll wheel
+            // (100 + 8), with 4 pixels to spare.
+            int freeWidth = container.Width - 2 * 114;
+            int desiredHeight = (container.Height - 105 < (int)(3.0f * (float)freeWidth / 4.0f))
+                                ? container.Height - 105 : (int)(3.0f * (float)freeWidth / 4.0f);    
             
-            int desiredWidth = (container.Width < (int)(4.0f * ((float)container.Height-105) / 3.0f))
-                               ? container.Width : (int)(4.0f * ((float)container.Height-105) / 3.0f);
+            int desiredWidth = (freeWidth < (int)(4.0f * ((float)container.Height-105) / 3.0f))
+                               ? freeWidth : (int)(4.0f * ((float)container.Height-105) / 3.0f);
 
             
             this.drawingPane.Width = desiredWidth;
@@ -786,7 +789,7 @@ namespace ValroRia
                 this.setPenWidth(privateInkOldSize / 5);
 
                 //Dim private ink that has already been made, and fully show normal ink that
-                // has already been created.
+                // has already been created. Hidden note ink stays hidden.
                 for (int i = 0; i < SlideData.instance.getSlideCount(); i++)
                 {
                     foreach (Stroke s in SlideData.instance.getSlide(i).slideInk.ink.Strokes)
@@ -795,7 +798,7 @@ namespace ValroRia
                         {
                             s.DrawingAttributes.Transparency = privateInkTransparencyLevel;
                         }
-                        else
+                        else if (noteInkVisible || !s.ExtendedProperties.DoesPropertyExist(Brainstorm.noteInk))
                         {
                             s.DrawingAttributes.Transparency = (byte)0;
                         }
@@ -815,7 +818,7 @@ namespace ValroRia
 
 
                 //Fully show private ink that has already been made, and dim normal ink that
-                // has already been created.
+                // has already been created. Hidden note ink stays hidden.
                 for (int i = 0; i < SlideData.instance.getSlideCount(); i++)
                 {
                     foreach (Stroke s in SlideData.instance.getSlide(i).slideInk.ink.Strokes)
@@ -824,7 +827,7 @@ namespace ValroRia
                         {
                             s.DrawingAttributes.Transparency = (byte)0;
                         }
-                        else
+                        else if (noteInkVisible || !s.ExtendedProperties.DoesPropertyExist(Brainstorm.noteInk))
                         {
                             s.DrawingAttributes.Transparency = privateInkTransparencyLevel;
                         }

@@ -219,13 +219,13 @@ namespace ValroRia
 
         private void recycleLabel_MouseClick(object sender, MouseEventArgs e)
         {
-            // The new state is passed before the flag is flipped.
             setVisible(!isvisible);
-            isvisible = !isvisible;
         }
 
         public void setVisible(bool v)
         {
+            // The flag follows every call, so a bin shown from outside hides on the next click.
+            isvisible = v;
             foreach (Label lbl in myslidelabels)
             {
                 lbl.Visible = inVisibleRange(lbl) ? v : false;
@@ -477,6 +477,8 @@ namespace ValroRia
                 if (lbl == (Label)sender) { break; }
                 recyclerIndex++;
             }
+            // A label already taken out of the bin can still be sent a paint; it has no slide.
+            if (recyclerIndex >= SlideData.instance.recycler.Count) { return; }
             // The recycler is indexed by label position, so the label list and recycler must stay
             // in the same order.
             Microsoft.Ink.Ink specificslideink = SlideData.instance.recycler[recyclerIndex].slideInk.ink;
