@@ -29,16 +29,9 @@ public class InkInputTests
         mouse(c, "Up", xy[xy.Length - 2], xy[xy.Length - 1]);
     }
 
-    /// <summary>Opens the window as at a start, forgetting the make mode of an earlier test's window.</summary>
-    private static MainWindow window()
-    {
-        typeof(MakeMode).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        return new MainWindow();
-    }
-
     private static Control pane()
     {
-        window();
+        TestWindow.Open();
         return (Control)field(MakeMode.getInstance(), "drawingPane");
     }
 
@@ -178,7 +171,7 @@ public class InkInputTests
     [Fact]
     public void BrainstormNotesMoveAndDeleteSlidesEditNoteInkAndDoubleTapOpens()
     {
-        Brainstorm b = (Brainstorm)field(window(), "brainstorm");
+        Brainstorm b = (Brainstorm)field(TestWindow.Open(), "brainstorm");
         Panel panel = b.SlideLayout;
         panel.Size = new Size(1024, 740);
         b.resizePanels(panel);
