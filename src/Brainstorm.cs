@@ -968,7 +968,7 @@ namespace ValroRia
                             {
                                 pts[k].Offset(converter.pixelToInk(normalizedSlides[i].Location));
                             }
-                            normalizedUiOverlay.CreateStroke(pts);
+                            normalizedUiOverlay.CreateStroke(pts).DrawingAttributes.Color = strokes[j].DrawingAttributes.Color;
                         }
                     }
                 }
@@ -979,6 +979,7 @@ namespace ValroRia
             foreach (Stroke s in normalizedUiOverlay.Strokes)
             {
                 Stroke newStroke = uiOverlay.Ink.CreateStroke(s.GetPoints());
+                newStroke.DrawingAttributes.Color = s.DrawingAttributes.Color;
                 // A zero scale would collapse every stroke, so scaling is skipped then.
                 if (xScale != 0 && yScale != 0)
                     newStroke.Scale(xScale, yScale);

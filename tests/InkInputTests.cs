@@ -211,5 +211,11 @@ public class InkInputTests
         drag(panel, tap.X, tap.Y);
         drag(panel, tap.X, tap.Y);
         Assert.Equal(6, SlideData.instance.getSlideCount());
+
+        // A note bullet turns blue, and stays blue when the view is rebuilt.
+        b.changePenMode(InkOverlayEditingMode.Ink);
+        drag(panel, c[3].X + 20, c[3].Y + 40, c[3].X + 30, c[3].Y + 40, c[3].X + 40, c[3].Y + 41, c[3].X + 50, c[3].Y + 40);
+        b.updateView();
+        Assert.Equal(Color.Blue.ToArgb(), b.InkOverlay.Ink.Strokes[0].DrawingAttributes.Color.ToArgb());
     }
 }
