@@ -428,8 +428,7 @@ namespace ValroRia
         #region views
         public void toBrainstorm()
         {
-            brainstorm.updateActiveSlides();
-            brainstorm.updateView();
+            updateBrainstorm();
             makePanel.Visible = false;
             brainstormPanel.Visible = true;
             // The window may have been resized while the view was hidden.
@@ -450,8 +449,7 @@ namespace ValroRia
             brainstormPanel.Visible = false;
             makePanel.Visible = true;
             // The pane takes its present size before templates are scaled to it.
-            MakeMode.getInstance().resizeWindow(makePanel);
-            ValroRia.Dock.getInstance().resizeWindow(makePanel);
+            fitMakeMode();
 
             if (brainstorm.regionChecking)
             {
@@ -504,6 +502,15 @@ namespace ValroRia
             }
         }
 
+        /// <summary>
+        /// Fits the pane and the dock to the make panel's present size.
+        /// </summary>
+        private void fitMakeMode()
+        {
+            MakeMode.getInstance().resizeWindow(makePanel);
+            ValroRia.Dock.getInstance().resizeWindow(makePanel);
+        }
+
         private void updateBrainstorm()
         {
             brainstorm.updateActiveSlides();
@@ -553,8 +560,7 @@ namespace ValroRia
             // Full screen sizes the pane itself, and a minimised window has no room to fit.
             if (MakeMode.getInstance().FullScreenMode || this.WindowState == FormWindowState.Minimized)
                 return;
-            MakeMode.getInstance().resizeWindow(makePanel);
-            ValroRia.Dock.getInstance().resizeWindow(makePanel);
+            fitMakeMode();
         }
 
         private void brainstormPanel_Resize(object sender, EventArgs e)
@@ -651,8 +657,7 @@ namespace ValroRia
             menuStrip.Visible = true;
             // The pane was raised over the dock for full screen and goes back behind it.
             MakeMode.getInstance().SendToBack();
-            MakeMode.getInstance().resizeWindow(makePanel);
-            ValroRia.Dock.getInstance().resizeWindow(makePanel);
+            fitMakeMode();
             refreshMakeMode();
         }
         #endregion

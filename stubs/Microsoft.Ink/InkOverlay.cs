@@ -352,10 +352,7 @@ namespace Microsoft.Ink
                 dashed.DashStyle = DashStyle.Dash;
                 if (gesture == Gesture.Lasso && points.Count > 1)
                 {
-                    Point[] pixels = new Point[points.Count];
-                    for (int i = 0; i < pixels.Length; i++)
-                        pixels[i] = new Point((int)(points[i].X * dpiX / 2540f), (int)(points[i].Y * dpiY / 2540f));
-                    g.DrawLines(dashed, pixels);
+                    g.DrawLines(dashed, points.ConvertAll(new Converter<Point, Point>(toPixels)).ToArray());
                 }
                 if (EditingMode == InkOverlayEditingMode.Select && selection.Count > 0)
                 {
@@ -381,10 +378,16 @@ namespace Microsoft.Ink
             return new Rectangle(toInk(r.Location), (Size)toInk(new Point(r.Width, r.Height)));
         }
 
+        private Point toPixels(Point p)
+        {
+            return new Point((int)(p.X * dpiX / 2540f), (int)(p.Y * dpiY / 2540f));
+        }
+
         private Rectangle toPixels(Rectangle r)
         {
-            return Rectangle.FromLTRB((int)(r.Left * dpiX / 2540f), (int)(r.Top * dpiY / 2540f),
-                (int)(r.Right * dpiX / 2540f), (int)(r.Bottom * dpiY / 2540f));
+            Point topLeft = toPixels(r.Location);
+            Point bottomRight = toPixels(new Point(r.Right, r.Bottom));
+            return Rectangle.FromLTRB(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
         }
     }
 }
