@@ -93,12 +93,13 @@ namespace ValroRia
             System.Console.Write("Selected Region: ");
             int slideNum = MakeMode.getInstance().CurrentSlide;
             List<BPRegion> slideRegions = SlideData.instance.getSlide(slideNum).regions;
+            selectedRegion = null;
 
             for (int i = 0; i < slideRegions.Count; i++)
             {
                 BPRegion outerRegion = slideRegions[i];
                 // Every top-level region is searched, so if several contain the point the last
-                // match wins; a miss leaves any earlier selection in place.
+                // match wins; a miss selects none.
                 BPRegion chosenRegion = outerRegion.getRegionContaining(x, y, i);
                 if (chosenRegion != null)
                 {
@@ -199,15 +200,12 @@ namespace ValroRia
             // sizes stay unscaled.
             if (MakeMode.getInstance() == null)
                 return;
-            int slideNum = MakeMode.getInstance().CurrentSlide;
-            List<BPRegion> slideRegions = SlideData.instance.getSlide(slideNum).regions;
-            for (int i = 0; i < slideRegions.Count; i++)
-            {
-                BPRegion region = slideRegions[i];
-
-                //Resize BP regions
-                region.scaleRegion(scaleX, scaleY);
-            }
+            // Every slide's regions follow, the recycle bin's too, since a slide can come back.
+            foreach (IList<Slide> deck in new IList<Slide>[] { SlideData.instance.slides, SlideData.instance.recycler })
+                foreach (Slide slide in deck)
+                    foreach (BPRegion region in slide.regions)
+                        //Resize BP regions
+                        region.scaleRegion(scaleX, scaleY);
             // Global indent and line height are truncated to int on each rescale, so many resizes
             // can drift them slightly.
             this.globalIndentWidth = (int)(globalIndentWidth * scaleX);

@@ -21,7 +21,7 @@ namespace ValroRia
         public const double DOUBLE_TAP_MAX_DISTANCE = 6;
         public Size DOUBLE_TAP_MAX_SIZE = new Size(6, 6);
         public static System.Guid noteInk = new System.Guid("aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa");
-        public static System.Guid processedTemplate = new System.Guid("cccccccccccccccccccccccccccccccc");
+        public static System.Guid processedTemplate = new System.Guid("eeeeeeeeeeeeeeeeeeeeeeeeeeeeeeee");
 
         private InkOverlay uiOverlay;
         private Ink normalizedUiOverlay;
@@ -899,7 +899,6 @@ namespace ValroRia
                 {
                     bool newSlide = false;
                     s.DrawingAttributes.Color = Color.Blue;
-                    s.ExtendedProperties.Add(processedTemplate, "processedTemplate");
                     Point[] pts = s.GetPoints();
 
                     for (int k = 0; k < pts.Length; k++)
@@ -909,6 +908,12 @@ namespace ValroRia
                         pts[k].X -= converter.pixelToInk(slides[index].X);
                         pts[k].Y -= converter.pixelToInk(slides[index].Y);
                     }
+                    // The mark is kept on the stored stroke, which the view is rebuilt from, so a
+                    // bullet is found once.
+                    Stroke stored = SlideData.instance.getSlide(index + slideOffset).slideInk.ink.Strokes[getStrokeNum(s, index)];
+                    if (stored.ExtendedProperties.DoesPropertyExist(processedTemplate))
+                        continue;
+                    stored.ExtendedProperties.Add(processedTemplate, "processedTemplate");
                     for (int y = 0; y < detectedBullets.Count; y++)
                     {
                         if (detectedBullets[y].slideNum == index + slideOffset)

@@ -431,6 +431,13 @@ namespace ValroRia
                     MakeMode.getInstance().loadSlide(newindextoload);
                     setlabelcolors(labeltomove);
                 }
+                else if (originaldragindex == 0)
+                {
+                    // The next slide, loaded above at index 1, is at index 0 now the deleted one
+                    // has moved to the end.
+                    MakeMode.getInstance().loadSlide(0);
+                    setlabelcolors(getLabelOfIndex(0));
+                }
                 // Each shifted label moves exactly one slot, slidewidth plus slidespacing, 108 px.
                 totalslideshift = slidewidth + slidespacing;
                 reordertimer.Enabled = true;

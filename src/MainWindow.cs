@@ -312,7 +312,7 @@ namespace ValroRia
             brainstorm.colorNoteInk(cd.Color);
             MakeMode.getInstance().loadSlide(MakeMode.getInstance().CurrentSlide);
             refreshMakeMode();
-            brainstormPanel.Invalidate();
+            updateBrainstorm();
         }
 
         private void brainstormItem_Click(object sender, EventArgs e)
@@ -601,13 +601,15 @@ namespace ValroRia
         {
             if (brainstormPanel.Visible)
                 toMakeModeSlide(0);
+            // Full screen mode is on before the window changes size, so the make panel is not
+            // fitted to the screen.
+            MakeMode.getInstance().fullScreenOn();
             menuStrip.Visible = false;
             this.FormBorderStyle = FormBorderStyle.None;
             // The bounds are set as well, for a window that no window manager maximises.
             normalBounds = this.Bounds;
             this.Bounds = Screen.PrimaryScreen.Bounds;
             this.WindowState = FormWindowState.Maximized;
-            MakeMode.getInstance().fullScreenOn();
             ValroRia.Dock.getInstance().setlabelcolors(ValroRia.Dock.getInstance().getLabelOfIndex(0));
         }
 
@@ -649,12 +651,13 @@ namespace ValroRia
 
         private void exitFullScreenButton_Click(object sender, EventArgs e)
         {
-            MakeMode.getInstance().FullScreenMode = false;
             toggleFullScreenControls(false);
             this.WindowState = FormWindowState.Normal;
             this.FormBorderStyle = FormBorderStyle.Sizable;
             this.Bounds = normalBounds;
             menuStrip.Visible = true;
+            // Off only once the window has its old place, so the panel is fitted once, below.
+            MakeMode.getInstance().FullScreenMode = false;
             // The pane was raised over the dock for full screen and goes back behind it.
             MakeMode.getInstance().SendToBack();
             fitMakeMode();

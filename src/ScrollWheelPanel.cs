@@ -54,6 +54,7 @@ namespace ValroRia
         {
             base.OnMouseDown(e);
             activated = true;
+            oldAngle = -1;
             ValroRia.Dock.instance.scrollWheelMode(true);
 
         }
@@ -120,8 +121,7 @@ namespace ValroRia
         public void accumulateAngle(Point end)
         {
             double newAngle=calculateAngle(end);
-            // The start value 99 is never -1, so the first call compares against 99 and
-            // subtractAngle returns 0.
+            // Each press sets -1, so a turn starts from the angle of its first point.
             if (oldAngle == -1)
                 oldAngle = newAngle;
             accumulatedAngle += subtractAngle(newAngle, oldAngle);

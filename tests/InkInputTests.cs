@@ -142,6 +142,10 @@ public class InkInputTests
         Assert.False(mm.Canvas.CollectingInk);
         Assert.Equal(2, mm.Canvas.Ink.Strokes.Count);
         Assert.True(stored(0)[1].GetBoundingBox().Y < stored(0)[0].GetBoundingBox().Y);
+
+        // A press off every region then selects none.
+        mouse(p, "Down", 400, 300);
+        Assert.Equal(Rectangle.Empty, BPRegionManager.getInstance().getSelectedRegion());
     }
 
     [Fact]

@@ -60,13 +60,18 @@ public class MainWindowTests
             Assert.False(pane.Bounds.IntersectsWith(c.Bounds), "pane over " + c.Bounds);
 
         addStroke(SlideData.instance.getSlide(0).slideInk.ink, false, 8000, 6000);
+        SlideData.instance.newSlide(1);
+        BPRegion hidden = new BPRegion(new Rectangle(2000, 2000, 10000, 1100), Rectangle.Empty, 2000, 0, 900, 1100);
+        SlideData.instance.getSlide(1).regions.Add(hidden);
+        double inkPerPixel = 10000.0 / pane.Width;
         foreach (Size size in new Size[] { new Size(800, 900), new Size(1250, 600) })
         {
             w.ClientSize = size;
             // The pane keeps 4:3 with its 25 pixels taken off the top, the canvas ink is scaled
-            // to it, and the dock follows the bottom.
+            // to it, the regions of a slide not shown too, and the dock follows the bottom.
             Assert.Equal(4.0 / 3.0, pane.Width / (double)(pane.Height + 25), 2);
             Assert.Equal((int)Math.Round(8000f * pane.Width / 800f), MakeMode.getInstance().Canvas.Ink.Strokes[0].GetPoint(0).X);
+            Assert.Equal(inkPerPixel, hidden.bounds.Width / (double)pane.Width, 1);
             Assert.Equal(get<Panel>(w, "makePanel").Height - 95, ValroRia.Dock.getInstance().getLabelOfIndex(0).Top);
         }
         w.Close();
@@ -127,18 +132,26 @@ public class MainWindowTests
         Ink notes = SlideData.instance.getSlide(0).slideInk.ink;
         addStroke(notes, true, 200, 1500, (int)(cell.Width * 0.8f * inkPerPixel), 1500);
         addStroke(notes, true, 300, 400, 900, 800);
+        // A note dash under the title, a point every 3 pixels.
+        int[] dash = new int[28];
+        for (int i = 0; i < 14; i++)
+        {
+            dash[2 * i] = 400 + (int)(3 * i * inkPerPixel);
+            dash[2 * i + 1] = 3000;
+        }
+        addStroke(notes, true, dash);
         Brainstorm.bullet found = new Brainstorm.bullet();
         found.bullets = new Ink();
         found.slideNum = 1;
         Rectangle box = addStroke(found.bullets, false, 400, 2000, 700, 2000).GetBoundingBox();
         b.detectedBullets.Add(found);
 
-        b.checkTemplates();
+        click(w, 4, 2);
         Assert.False(b.regionChecking);
         Assert.True(get<Panel>(w, "makePanel").Visible);
         Assert.Equal(0, MakeMode.getInstance().CurrentSlide);
-        Assert.Equal(3, notes.Strokes.Count);
-        Stroke title = SlideData.instance.getSlide(0).slideInk.ink.Strokes[2];
+        Assert.Equal(4, notes.Strokes.Count);
+        Stroke title = SlideData.instance.getSlide(0).slideInk.ink.Strokes[3];
         Assert.False(title.ExtendedProperties.DoesPropertyExist(Brainstorm.noteInk));
         Assert.Equal(new Point((int)Math.Round(300 * 800f / cell.Width), (int)Math.Round(400 * 600f / cell.Height)),
             title.GetPoint(0));
@@ -147,6 +160,14 @@ public class MainWindowTests
         Assert.Single(regions);
         Size pane = MakeMode.getInstance().getSize();
         Assert.Equal((int)(box.X * (float)pane.Width / b.slides[0].Width), regions[0].bounds.X);
+
+        // Checked again, the title and the note bullet are not found again.
+        int baselines = BPRegionManager.getInstance().getRegions(0, false).Count;
+        Assert.Single(SlideData.instance.getSlide(0).regions);
+        w.toBrainstorm();
+        click(w, 4, 2);
+        Assert.Equal(4, notes.Strokes.Count);
+        Assert.Equal(baselines, BPRegionManager.getInstance().getRegions(0, false).Count);
         w.Close();
     }
 
@@ -248,6 +269,49 @@ public class MainWindowTests
     private static void click(MainWindow w, int menu, int item)
     {
         ((ToolStripMenuItem)get<MenuStrip>(w, "menuStrip").Items[menu]).DropDownItems[item].PerformClick();
+    }
+
+    private static void call(object o, string method, params object[] args)
+    {
+        o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+    }
+
+    [Fact]
+    public void DraggingTheFirstSlideOutOfTheDockMakesTheNextOneCurrent()
+    {
+        MainWindow w = start();
+        click(w, 0, 0);
+        click(w, 0, 0);
+        Slide next = SlideData.instance.getSlide(1);
+        Label first = ValroRia.Dock.getInstance().getLabelOfIndex(0);
+        call(ValroRia.Dock.getInstance(), "label_MouseDown", first, null);
+        first.Top -= 300;
+        call(ValroRia.Dock.getInstance(), "label_MouseUp", first, null);
+        Assert.Same(next, SlideData.instance.getSlide(0));
+        Assert.Equal(0, MakeMode.getInstance().CurrentSlide);
+        Assert.Equal(0, get<int>(ValroRia.Dock.getInstance(), "selectedSlide"));
+        w.Close();
+    }
+
+    [Fact]
+    public void ScrollWheelTurnWalksTheDockAndEachPressStartsItsOwnTurn()
+    {
+        MainWindow w = start();
+        click(w, 0, 0);
+        click(w, 0, 0);
+        ScrollWheelPanel wheel = get<ScrollWheelPanel>(MakeMode.getInstance(), "scrollWheelPanel");
+        // A turn counterclockwise through 75 degrees, then a press on the other side moved by 3.
+        foreach (int[] turn in new int[][] { new int[] { 0, 30, 60, 75 }, new int[] { 200, 203 } })
+        {
+            call(wheel, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            foreach (int degrees in turn)
+                call(wheel, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0,
+                    wheel.Width / 2 + (int)(30 * Math.Cos(degrees * Math.PI / 180)),
+                    wheel.Height / 2 - (int)(30 * Math.Sin(degrees * Math.PI / 180)), 0));
+            call(wheel, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Assert.Equal(1, MakeMode.getInstance().CurrentSlide);
+        }
+        w.Close();
     }
 
     [Fact]

@@ -74,7 +74,10 @@ namespace Microsoft.Ink
             control.Paint += new PaintEventHandler(control_Paint);
         }
 
-        /// <summary>Replacing the ink clears the selection, whose strokes belong to the old ink.</summary>
+        /// <summary>
+        /// Replacing the ink clears the selection, whose strokes belong to the old ink, and repaints
+        /// the control to show the new ink.
+        /// </summary>
         public Ink Ink
         {
             get { return ink; }
@@ -82,6 +85,7 @@ namespace Microsoft.Ink
             {
                 ink = value;
                 selection = ink.CreateStrokes();
+                control.Invalidate();
             }
         }
 
