@@ -15,6 +15,11 @@ public class MainWindowTests
         return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     }
 
+    private static void call(object o, string method, params object[] args)
+    {
+        o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+    }
+
     private static MainWindow start()
     {
         MainWindow w = TestWindow.Open();
@@ -105,16 +110,14 @@ public class MainWindowTests
         Assert.Single(bin);
         Assert.False(bin.First.Value.Visible);
         // A label that has left the bin can still be sent a paint.
-        typeof(RecycleDock).GetMethod("label_Paint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(
-            RecycleDock.getInstance(), new object[] { new Label(), new PaintEventArgs(w.CreateGraphics(), Rectangle.Empty) });
+        call(RecycleDock.getInstance(), "label_Paint", new Label(), new PaintEventArgs(w.CreateGraphics(), Rectangle.Empty));
 
         // The trash can opens make mode with the bin shown; a click on the bin then hides it.
         w.toBrainstorm();
         w.toMakeModeSlide(0, true);
         bin = get<LinkedList<Label>>(RecycleDock.getInstance(), "myslidelabels");
         Assert.True(bin.First.Value.Visible);
-        typeof(RecycleDock).GetMethod("recycleLabel_MouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(RecycleDock.getInstance(), new object[] { null, null });
+        call(RecycleDock.getInstance(), "recycleLabel_MouseClick", null, null);
         Assert.False(bin.First.Value.Visible);
         w.Close();
     }
@@ -187,10 +190,9 @@ public class MainWindowTests
 
         Panel controls = get<Panel>(w, "fullScreenControls");
         InkPanel pane = get<InkPanel>(MakeMode.getInstance(), "drawingPane");
-        MethodInfo move = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
-        move.Invoke(pane, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 100, 0) });
+        call(pane, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 10, 100, 0));
         Assert.False(controls.Visible);
-        move.Invoke(pane, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, Screen.PrimaryScreen.Bounds.Height - 5, 0) });
+        call(pane, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 10, Screen.PrimaryScreen.Bounds.Height - 5, 0));
         Assert.True(controls.Visible);
         Assert.Equal(Screen.PrimaryScreen.Bounds.Height, controls.Bottom);
 
@@ -269,11 +271,6 @@ public class MainWindowTests
     private static void click(MainWindow w, int menu, int item)
     {
         ((ToolStripMenuItem)get<MenuStrip>(w, "menuStrip").Items[menu]).DropDownItems[item].PerformClick();
-    }
-
-    private static void call(object o, string method, params object[] args)
-    {
-        o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
     }
 
     [Fact]
