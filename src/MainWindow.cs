@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Microsoft.Ink;
@@ -381,13 +382,14 @@ namespace ValroRia
         #region documents
         /// <summary>
         /// Writes the whole SlideData, with slides, recycle bin, images, regions and ink, as a .swd
-        /// document.
+        /// document, then the pane size that the regions were measured in.
         /// </summary>
         public void saveDocument(string fileName)
         {
             Stream stream = File.Create(fileName);
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Serialize(stream, SlideData.instance);
+            formatter.Serialize(stream, MakeMode.getInstance().getSize());
             stream.Close();
         }
 
@@ -400,7 +402,13 @@ namespace ValroRia
             Stream stream = File.OpenRead(fileName);
             BinaryFormatter formatter = new BinaryFormatter();
             SlideData.instance = (SlideData)formatter.Deserialize(stream);
+            Size savedPane = (Size)formatter.Deserialize(stream);
             stream.Close();
+            // The regions follow the pane from its size at saving to its size now, as on a resize.
+            Size pane = MakeMode.getInstance().getSize();
+            foreach (Slide slide in SlideData.instance.slides.Concat(SlideData.instance.recycler))
+                foreach (BPRegion region in slide.regions)
+                    region.scaleRegion((double)pane.Width / savedPane.Width, (double)pane.Height / savedPane.Height);
 
             ValroRia.Dock.getInstance().reloadSlides();
             RecycleDock.getInstance().reloadSlides();

@@ -454,7 +454,7 @@ namespace ValroRia
                         }
 
                         Stroke newStroke = this.canvas.Ink.CreateStroke(points);
-                        newStroke.DrawingAttributes = e.Stroke.DrawingAttributes;
+                        copyStrokeProperties(e.Stroke, newStroke);
                         this.canvas.Ink.DeleteStroke(e.Stroke);
 
                         straightened = true;
@@ -476,7 +476,7 @@ namespace ValroRia
                         }
 
                         Stroke newStroke = this.canvas.Ink.CreateStroke(points);
-                        newStroke.DrawingAttributes = e.Stroke.DrawingAttributes;
+                        copyStrokeProperties(e.Stroke, newStroke);
                         this.canvas.Ink.DeleteStroke(e.Stroke);
 
                         straightened = true;
@@ -534,7 +534,7 @@ namespace ValroRia
 
                             // make new circle
                             Stroke newStroke = this.canvas.Ink.CreateStroke(points);
-                            newStroke.DrawingAttributes = e.Stroke.DrawingAttributes;
+                            copyStrokeProperties(e.Stroke, newStroke);
                             this.canvas.Ink.DeleteStroke(e.Stroke);
                         }
                     }

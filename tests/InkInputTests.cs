@@ -72,9 +72,16 @@ public class InkInputTests
         Assert.InRange(s.GetPoint(2).X, reference(p, 200) - 20, reference(p, 200) + 20);
         Assert.Equal(100f, s.DrawingAttributes.Width);
 
+        // Drawing assist straightens a nearly level stroke, and a private stroke stays private.
+        MakeMode.getInstance().drawingAssist = true;
+        MakeMode.getInstance().toggleUsePrivateInk();
+        drag(p, 100, 300, 200, 303, 300, 300);
+        Assert.Equal(stored(0)[1].GetPoint(0).Y, stored(0)[1].GetPoint(1).Y);
+        Assert.True(stored(0)[1].ExtendedProperties.DoesPropertyExist(MakeMode.privateInk));
+
         canvas.Enabled = false;
         drag(p, 300, 300, 350, 350);
-        Assert.Equal(1, canvas.Ink.Strokes.Count);
+        Assert.Equal(2, canvas.Ink.Strokes.Count);
     }
 
     [Fact]

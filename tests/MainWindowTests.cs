@@ -225,12 +225,16 @@ public class MainWindowTests
         img.img = new Bitmap(4, 3);
         img.rect = new Rectangle(5, 6, 4, 3);
         SlideData.instance.getSlide(1).imgList.Add(img);
-        SlideData.instance.getSlide(1).regions.Add(new BPRegion(new Rectangle(1, 2, 3, 4), Rectangle.Empty, 0, 1, 900, 1100));
+        SlideData.instance.getSlide(1).regions.Add(new BPRegion(new Rectangle(1000, 2000, 3000, 4000), Rectangle.Empty, 0, 1, 900, 1100));
         SlideData.instance.deleteSlide(0);
         w.saveDocument(file);
+        Size saved = MakeMode.getInstance().getSize();
         w.Close();
 
+        // Opened at another pane size, the region follows the pane as on a resize.
         w = start();
+        w.ClientSize = new Size(800, 900);
+        Size pane = MakeMode.getInstance().getSize();
         w.openDocument(file);
         File.Delete(file);
         Assert.Equal(2, SlideData.instance.getSlideCount());
@@ -238,7 +242,8 @@ public class MainWindowTests
         Assert.True(slide.slideInk.ink.Strokes[0].ExtendedProperties.DoesPropertyExist(Brainstorm.noteInk));
         Assert.Equal(new Point(30, 40), slide.slideInk.ink.Strokes[0].GetPoint(1));
         Assert.Equal(new Size(4, 3), slide.imgList[0].img.Size);
-        Assert.Equal(new Rectangle(1, 2, 3, 4), slide.regions[0].bounds);
+        Assert.Equal(1000.0 * pane.Width / saved.Width, slide.regions[0].bounds.X, 1.0);
+        Assert.Equal(4000.0 * pane.Height / saved.Height, slide.regions[0].bounds.Height, 1.0);
         Assert.Single(SlideData.instance.recycler);
         Assert.NotNull(ValroRia.Dock.getInstance().getLabelOfIndex(1));
         Assert.Null(ValroRia.Dock.getInstance().getLabelOfIndex(2));
