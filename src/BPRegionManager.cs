@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using Microsoft.Ink;
 using SlideViewer;
 using System.Windows.Forms;
@@ -200,16 +201,22 @@ namespace ValroRia
             // sizes stay unscaled.
             if (MakeMode.getInstance() == null)
                 return;
-            // Every slide's regions follow, the recycle bin's too, since a slide can come back.
-            foreach (IList<Slide> deck in new IList<Slide>[] { SlideData.instance.slides, SlideData.instance.recycler })
-                foreach (Slide slide in deck)
-                    foreach (BPRegion region in slide.regions)
-                        //Resize BP regions
-                        region.scaleRegion(scaleX, scaleY);
+            //Resize BP regions
+            scaleAllRegions(scaleX, scaleY);
             // Global indent and line height are truncated to int on each rescale, so many resizes
             // can drift them slightly.
             this.globalIndentWidth = (int)(globalIndentWidth * scaleX);
             this.globalLineHeight = (int)(globalLineHeight * scaleY);
+        }
+
+        /// <summary>
+        /// Scales the regions of every slide, the recycle bin's too, since a slide can come back.
+        /// </summary>
+        public void scaleAllRegions(double scaleX, double scaleY)
+        {
+            foreach (Slide slide in SlideData.instance.slides.Concat(SlideData.instance.recycler))
+                foreach (BPRegion region in slide.regions)
+                    region.scaleRegion(scaleX, scaleY);
         }
 
         private void swapBPRegions(bool isMovingUp)

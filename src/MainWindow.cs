@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Microsoft.Ink;
@@ -406,9 +405,7 @@ namespace ValroRia
             stream.Close();
             // The regions follow the pane from its size at saving to its size now, as on a resize.
             Size pane = MakeMode.getInstance().getSize();
-            foreach (Slide slide in SlideData.instance.slides.Concat(SlideData.instance.recycler))
-                foreach (BPRegion region in slide.regions)
-                    region.scaleRegion((double)pane.Width / savedPane.Width, (double)pane.Height / savedPane.Height);
+            BPRegionManager.getInstance().scaleAllRegions((double)pane.Width / savedPane.Width, (double)pane.Height / savedPane.Height);
 
             ValroRia.Dock.getInstance().reloadSlides();
             RecycleDock.getInstance().reloadSlides();
