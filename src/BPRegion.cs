@@ -247,6 +247,9 @@ namespace ValroRia
                     }
                     child.Prev = subregions[index - 1];
                     subregions[index - 1].Next = child;
+                    // As on append, the flat order continues from the previous sibling's last
+                    // nested bullet.
+                    subregions[index - 1].getLastChild().Next = child;
                 }
                 else if (index == 1 && this.indentDepth >= 1)
                 {
@@ -294,7 +297,7 @@ namespace ValroRia
                 child.Prev.getLastChild().Next = child.Next;
                 child.Prev.Next = child.Next;
             }
-            if (child.Next != null && indentDepth == child.indentDepth)
+            if (child.Next != null && child.Next.indentDepth == child.indentDepth)
             {
                 child.Next.Prev = child.Prev;
             }

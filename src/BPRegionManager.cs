@@ -486,7 +486,7 @@ namespace ValroRia
                 int inkWidth = size.Width / 2;
                 // Half the ink width by default, narrowed to keep a 500 margin when the bullet
                 // starts far to the right.
-                inkWidth = inkWidth + bulletBounds.X > MakeMode.getInstance().getInkSize().Width
+                inkWidth = inkWidth + bulletBounds.X > MakeMode.getInstance().getInkSize().Width - 500
                     ? MakeMode.getInstance().getInkSize().Width - bulletBounds.X - 500 : inkWidth;
                 Rectangle newBounds = new Rectangle(
                     bulletBounds.X,

@@ -1055,11 +1055,11 @@ namespace ValroRia
                 // later one matches exactly.
                 int range = 100;
                 bool adjusted = false;
-                for (int j = 0; j < ssPts.Length; j++)
+                for (int j = 0; sameStroke && j < ssPts.Length; j++)
                 {
                     int deltaX = Math.Abs(ssPts[j].X - pts[j].X);
                     int deltaY = Math.Abs(ssPts[j].Y - pts[j].Y);
-                    adjusted = deltaX + deltaY != 0;
+                    adjusted = adjusted || deltaX + deltaY != 0;
                     if (deltaX > range || deltaY > range)
                     {
                         sameStroke = false;

@@ -112,6 +112,7 @@ namespace ValroRia
             {
                 Label temp = myslidelabels.First.Value;
                 outerpanel.Controls.Remove(temp);
+                temp.Dispose();
                 myslidelabels.RemoveFirst();
             }
             for (int j = 0; j < SlideData.instance.getSlideCount(); j++)
@@ -174,6 +175,7 @@ namespace ValroRia
                 // the last label and last slide drops it.
                 if (deleteslideatend)
                 {
+                    myslidelabels.Last.Value.Dispose();
                     myslidelabels.RemoveLast();
                     SlideData.instance.deleteSlide(SlideData.instance.getSlideCount() - 1);
                     rd.newSlideAtEnd();

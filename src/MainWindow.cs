@@ -385,11 +385,12 @@ namespace ValroRia
         /// </summary>
         public void saveDocument(string fileName)
         {
-            Stream stream = File.Create(fileName);
-            BinaryFormatter formatter = new BinaryFormatter();
-            formatter.Serialize(stream, SlideData.instance);
-            formatter.Serialize(stream, MakeMode.getInstance().getSize());
-            stream.Close();
+            using (Stream stream = File.Create(fileName))
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, SlideData.instance);
+                formatter.Serialize(stream, MakeMode.getInstance().getSize());
+            }
         }
 
         /// <summary>

@@ -244,7 +244,7 @@ namespace ValroRia
             if (gridOn)
             {
                 for (int i = GRID_LINE_SIZE; i < this.drawingPane.Height; i = i + GRID_LINE_SIZE)
-                    e.Graphics.DrawLine(new Pen(Color.LightBlue), 0, i, drawingPane.Width, i);
+                    e.Graphics.DrawLine(Pens.LightBlue, 0, i, drawingPane.Width, i);
             }
             
 
@@ -288,13 +288,13 @@ namespace ValroRia
 
                     // Regions shorter than one line height get no baseline.
                     if (bar.Contains(mouseX, mouseY) && region.Height == displayheight && (this.canvas.EditingMode == InkOverlayEditingMode.Ink))
-                        e.Graphics.DrawLine(new Pen(Brushes.Black), startPoint, endPoint);
+                        e.Graphics.DrawLine(Pens.Black, startPoint, endPoint);
                     else if (region.Height == displayheight )
-                        e.Graphics.DrawLine(new Pen(Brushes.LightGray), startPoint, endPoint);
+                        e.Graphics.DrawLine(Pens.LightGray, startPoint, endPoint);
 
                     if (gridOn)
                     {
-                        e.Graphics.DrawRectangle(new Pen(Brushes.Black),
+                        e.Graphics.DrawRectangle(Pens.Black,
                             (float)region.X * e.Graphics.DpiX / 2540f, (float)region.Y * e.Graphics.DpiY / 2540f,
                             (float)region.Width * e.Graphics.DpiX / 2540f, (float)region.Height * e.Graphics.DpiY / 2540f);
 
@@ -324,9 +324,10 @@ namespace ValroRia
 
             // Fill is blue at alpha 100 over the selected region. An empty rectangle draws
             // nothing.
-            e.Graphics.FillRectangle(new Pen(Color.FromArgb(100, 100, 100, 200)).Brush,
-                (float)temp.X * e.Graphics.DpiX / 2540f, (float)temp.Y * e.Graphics.DpiY / 2540f, 
-                (float)temp.Width * e.Graphics.DpiX / 2540f, (float)temp.Height * e.Graphics.DpiY / 2540f);
+            using (Brush fill = new SolidBrush(Color.FromArgb(100, 100, 100, 200)))
+                e.Graphics.FillRectangle(fill,
+                    (float)temp.X * e.Graphics.DpiX / 2540f, (float)temp.Y * e.Graphics.DpiY / 2540f, 
+                    (float)temp.Width * e.Graphics.DpiX / 2540f, (float)temp.Height * e.Graphics.DpiY / 2540f);
 
         }
 
@@ -791,6 +792,9 @@ namespace ValroRia
                 {
                     foreach (Stroke s in SlideData.instance.getSlide(i).slideInk.ink.Strokes)
                     {
+                        // Hidden private ink and hidden note ink stay hidden.
+                        if (s.DrawingAttributes.Transparency == (byte)255)
+                            continue;
                         if (s.ExtendedProperties.DoesPropertyExist(privateInk))
                         {
                             s.DrawingAttributes.Transparency = privateInkTransparencyLevel;
@@ -820,6 +824,9 @@ namespace ValroRia
                 {
                     foreach (Stroke s in SlideData.instance.getSlide(i).slideInk.ink.Strokes)
                     {
+                        // Hidden private ink and hidden note ink stay hidden.
+                        if (s.DrawingAttributes.Transparency == (byte)255)
+                            continue;
                         if (s.ExtendedProperties.DoesPropertyExist(privateInk))
                         {
                             s.DrawingAttributes.Transparency = (byte)0;
@@ -1026,6 +1033,7 @@ namespace ValroRia
             // Mouse pixels are converted to ink units, the units in which regions are stored.
             selectedX = (int)((float)e.X / ((float)g.DpiX / 2540f));
             selectedY = (int)((float)e.Y / ((float)g.DpiY / 2540f));
+            g.Dispose();
             // In Select mode a press on a bullet region starts a drag. Each stroke that is mostly
             // inside the region gets two highlight copies, a dark wide one and a light one of the
             // same width. The original is tagged as selected.
@@ -1203,8 +1211,8 @@ namespace ValroRia
             System.Drawing.Size ret = new Size();
 
             Size newInkSize = this.drawingPane.Size;
-            ret.Width = (int)(newInkSize.Width / (float)this.drawingPane.CreateGraphics().DpiX * 2540.0f);
-            ret.Height = (int)(this.drawingPane.Size.Height / (float)this.drawingPane.CreateGraphics().DpiY * 2540.0f);
+            ret.Width = (int)(newInkSize.Width / (float)this.drawingGraphics.DpiX * 2540.0f);
+            ret.Height = (int)(this.drawingPane.Size.Height / (float)this.drawingGraphics.DpiY * 2540.0f);
             return ret;
         }
 

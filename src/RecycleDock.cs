@@ -151,6 +151,9 @@ namespace ValroRia
 
         void scrolltimer_Tick(object sender, EventArgs e)
         {
+            // Cursor position is converted using the active form, so scrolling pauses while no
+            // form is active.
+            if (Form.ActiveForm == null) { return; }
             int speed = 8;
             
             // The last tick is clamped, so the total moved is exactly one step.
@@ -242,6 +245,7 @@ namespace ValroRia
             {
                 Label lbl = myslidelabels.First.Value;
                 outerpanel.Controls.Remove(lbl);
+                lbl.Dispose();
                 myslidelabels.RemoveFirst();
             }
             for (int i = 0; i < SlideData.instance.recycler.Count; i++)
@@ -257,11 +261,13 @@ namespace ValroRia
 
         public void resizeWindow(Panel container)
         {
-            // Every label is moved to the same top.
+            // The labels are stacked one slot apart from the first slot.
             slidestarttop = container.Height - 95;
+            int top = slidestarttop;
             foreach (Label lbl in myslidelabels)
             {
-                lbl.Top = container.Height - 95;
+                lbl.Top = top;
+                top += slideheight + slidespacing;
             }
         }
 
@@ -486,7 +492,7 @@ namespace ValroRia
             // thumbnails this gives 0.0975 and 0.1.
             float scalingx = ((float)slidewidth / 800.0f);
             float scalingy = ((float)slideheight / 600.0f);
-            r.Scale(scalingy, scalingx);
+            r.Scale(scalingx, scalingy);
             r.Draw(e.Graphics, specificslideink.Strokes);
         }
 

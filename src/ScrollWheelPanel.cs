@@ -29,8 +29,8 @@ namespace ValroRia
             Graphics g = e.Graphics;
             g.SmoothingMode = SmoothingMode.AntiAlias;
             g.FillEllipse(Brushes.Gray, 0,0, w,h);
-            Pen p = new Pen(Color.White,2);
-            g.DrawEllipse(p,0,0, w,h);
+            using (Pen p = new Pen(Color.White,2))
+                g.DrawEllipse(p,0,0, w,h);
 
             float diameter =2*w / 5;
 

@@ -130,6 +130,10 @@ namespace ValroRia
                     g2.DrawImage(img.img, img.rect);
                 }
                     slide.SetImage(SlideMode.Default, bmp2);
+                // The bitmaps stay with the slide; what drew them is released.
+                g.Dispose();
+                g2.Dispose();
+                brush.Dispose();
 
                 //draw strokes - convert coordinates
 
@@ -164,9 +168,15 @@ namespace ValroRia
 
             //write to file
             Stream stream = File.Create(((SaveFileDialog)sender).FileName);
-            BinaryFormatter formatter = new BinaryFormatter();
-            formatter.Serialize(stream, doc);
-            stream.Close();
+            try
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, doc);
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         public Slide getSlide(int index)

@@ -191,6 +191,16 @@ public class BulletTests
         Assert.Null(first.Prev);
         root.removeSubregion(inserted);
         Assert.Same(second, first.Next);
+        Assert.Same(first, second.Prev);
+
+        // Inserted after a bullet with nested bullets, the flat order goes on from its last one.
+        BPRegion late = new BPRegion(root, second, new Rectangle(1000, 4300, 10000, 1100), Rectangle.Empty, 1000, 0);
+        root.addSubregion(late, 2);
+        Assert.Same(late, sub.Next);
+        Assert.Same(late, third.Prev);
+        root.removeSubregion(late);
+        Assert.Same(third, sub.Next);
+        Assert.Same(second, third.Prev);
 
         root.moveRegion(100, -200, true);
         Assert.Equal(new Point(2000, 3000), sub.bounds.Location);

@@ -228,5 +228,18 @@ public class InkInputTests
         drag(panel, c[3].X + 20, c[3].Y + 40, c[3].X + 30, c[3].Y + 40, c[3].X + 40, c[3].Y + 41, c[3].X + 50, c[3].Y + 40);
         b.updateView();
         Assert.Equal(Color.Blue.ToArgb(), b.InkOverlay.Ink.Strokes[0].DrawingAttributes.Color.ToArgb());
+
+        // A note that starts along a longer one is moved alone.
+        int x = c[4].X, y = c[4].Y;
+        drag(panel, x + 20, y + 30, x + 30, y + 30, x + 40, y + 30, x + 50, y + 50, x + 60, y + 60);
+        drag(panel, x + 20, y + 30, x + 30, y + 30, x + 40, y + 30);
+        Point[] longer = stored(4)[0].GetPoints();
+        b.changePenMode(InkOverlayEditingMode.Select);
+        drag(panel, x + 15, y + 25, x + 45, y + 25, x + 45, y + 35, x + 15, y + 35);
+        Assert.Equal(1, b.InkOverlay.Selection.Count);
+        box = pixels(panel, b.InkOverlay.Selection.GetBoundingBox());
+        drag(panel, box.X + box.Width / 2, box.Y + box.Height / 2, box.X + box.Width / 2, box.Y + box.Height / 2 + 20);
+        Assert.Equal(longer, stored(4)[0].GetPoints());
+        Assert.True(stored(4)[1].GetPoint(0).Y > longer[0].Y);
     }
 }

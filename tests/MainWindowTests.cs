@@ -119,6 +119,19 @@ public class MainWindowTests
         Assert.True(bin.First.Value.Visible);
         call(RecycleDock.getInstance(), "recycleLabel_MouseClick", null, null);
         Assert.False(bin.First.Value.Visible);
+
+        // The bin's scroll pauses while no window of the program is active.
+        SlideData.instance.newSlide(5);
+        for (int i = 0; i < 3; i++)
+            SlideData.instance.deleteSlide(0);
+        RecycleDock.getInstance().reloadSlides();
+        RecycleDock.getInstance().setVisible(true);
+        bin = get<LinkedList<Label>>(RecycleDock.getInstance(), "myslidelabels");
+        int top = bin.Last.Value.Top;
+        call(RecycleDock.getInstance(), "downarrowlabel_MouseEnter", get<Label>(RecycleDock.getInstance(), "downarrowlabel"), EventArgs.Empty);
+        for (int tick = 0; tick < 8 && Form.ActiveForm == null; tick++)
+            call(RecycleDock.getInstance(), "scrolltimer_Tick", null, EventArgs.Empty);
+        Assert.Equal(top, bin.Last.Value.Top);
         w.Close();
     }
 
@@ -339,6 +352,7 @@ public class MainWindowTests
         click(w, 2, 6);
         Assert.True(MakeMode.getInstance().UsePrivateInk);
         Assert.Equal(170, SlideData.instance.getSlide(0).slideInk.ink.Strokes[1].DrawingAttributes.Transparency);
+        Assert.Equal(255, SlideData.instance.getSlide(0).slideInk.ink.Strokes[0].DrawingAttributes.Transparency);
 
         click(w, 2, 1);
         Assert.Equal(InkOverlayEditingMode.Delete, MakeMode.getInstance().Canvas.EditingMode);
