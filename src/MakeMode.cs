@@ -1029,11 +1029,9 @@ namespace ValroRia
 
         void drawingPane_MouseDown(object sender, MouseEventArgs e)
         {
-            Graphics g = drawingPane.CreateGraphics();
             // Mouse pixels are converted to ink units, the units in which regions are stored.
-            selectedX = (int)((float)e.X / ((float)g.DpiX / 2540f));
-            selectedY = (int)((float)e.Y / ((float)g.DpiY / 2540f));
-            g.Dispose();
+            selectedX = (int)((float)e.X / (drawingGraphics.DpiX / 2540f));
+            selectedY = (int)((float)e.Y / (drawingGraphics.DpiY / 2540f));
             // In Select mode a press on a bullet region starts a drag. Each stroke that is mostly
             // inside the region gets two highlight copies, a dark wide one and a light one of the
             // same width. The original is tagged as selected.
